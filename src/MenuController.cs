@@ -131,6 +131,7 @@ public class MenuController : MonoBehaviour
 	public void OnOptionsBackClicked()
 	{
 		hideOptions();
+		StartCoroutine("resetSubstateAfterDelay");
 	}
 	
 	
