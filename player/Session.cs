@@ -165,12 +165,12 @@ public class Session {
     string Cover(GameObject button) {
         List<string> open = OpenScreens();
         if (open.Count > 0) {
-            return "the " + open[0] + " covers that button";
+            return "that button is covered by the " + open[0];
         }
         if (scene.game.tutorialOverlay.activeSelf) {
             Canvas canvas = button.GetComponentInParent<Canvas>();
             if (!canvas || !canvas.overrideSorting || canvas.sortingLayerName != "Tutorial") {
-                return "the tutorial covers that button";
+                return "that button is covered by the tutorial";
             }
         }
         return null;
