@@ -97,8 +97,7 @@ public static class SceneBuilder {
     static GameObject Window(string name, bool active) {
         var go = Make(name, null, active);
         go.transform.position = new Vector3(-2000f, 0f, 0f);
-        go.AddComponent<AnimationSubscreen>();
-        Host.SetField(go.GetComponent<AnimationSubscreen>(), "defaultPosition", new Vector3(-2000f, 0f, 0f));
+        Host.SetField(go.AddComponent<AnimationSubscreen>(), "defaultPosition", new Vector3(-2000f, 0f, 0f));
         return go;
     }
 

@@ -19,50 +19,43 @@ namespace TimeServer {
         }
     }
 
-    // In process too (the tests run it): Start(0) picks a free port, see Port.
+    // In process too (the tests run it): Start(0) picks a free port, see Url.
     public static class Server {
         public static Running Start(int port) {
-            var listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            var running = new Running(listener);
-            Task.Run(() => running.Loop());
+            if (port == 0) {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            var running = new Running("http://127.0.0.1:" + port + "/");
+            Task.Run(running.Loop);
             return running;
         }
     }
 
     public sealed class Running : IDisposable {
-        readonly TcpListener listener;
-        internal Running(TcpListener listener) { this.listener = listener; }
-        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
-        public string Url => "http://127.0.0.1:" + Port + "/";
-        public void Dispose() => listener.Stop();
+        readonly HttpListener listener = new HttpListener();
+        public string Url { get; }
+
+        internal Running(string url) {
+            Url = url;
+            listener.Prefixes.Add(url);
+            listener.Start();
+        }
+
+        public void Dispose() => listener.Close();
 
         internal async Task Loop() {
             while (true) {
-                TcpClient client;
-                try { client = await listener.AcceptTcpClientAsync(); } catch (Exception) { return; } // stopped
-                _ = Task.Run(() => Answer(client));
-            }
-        }
-
-        static void Answer(TcpClient client) {
-            using (client) {
-                try {
-                    var stream = client.GetStream();
-                    stream.ReadTimeout = 5000;
-                    var request = new StringBuilder();
-                    var buffer = new byte[4096];
-                    while (!request.ToString().Contains("\r\n\r\n") && request.Length < 65536) {
-                        int n = stream.Read(buffer, 0, buffer.Length);
-                        if (n <= 0) break;
-                        request.Append(Encoding.ASCII.GetString(buffer, 0, n));
-                    }
-                    bool get = request.ToString().StartsWith("GET ", StringComparison.Ordinal);
-                    string body = get ? (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond).ToString() : "";
-                    string head = get ? "200 OK" : "405 Method Not Allowed";
-                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 " + head + "\r\nContent-Type: text/plain\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
-                    stream.Write(reply, 0, reply.Length);
-                } catch (Exception) { } // a client that went away
+                HttpListenerContext context;
+                try { context = await listener.GetContextAsync(); } catch (Exception) { return; } // stopped
+                bool get = context.Request.HttpMethod == "GET";
+                byte[] body = Encoding.ASCII.GetBytes(get ? (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond).ToString() : "");
+                context.Response.StatusCode = get ? 200 : 405;
+                context.Response.ContentType = "text/plain";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
             }
         }
     }

@@ -72,9 +72,7 @@ namespace UnityEngine {
     // Public fields, as Unity's serializer sees them.
     public static class JsonUtility {
         static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { IncludeFields = true };
-        static readonly JsonSerializerOptions Pretty = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? Pretty : Plain);
+        public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Plain);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Plain);
     }
 
@@ -91,7 +89,6 @@ namespace UnityEngine {
             }
         }
         public string text { get; }
-        public bool isDone => true;
     }
 
     // A blank placeholder: the game's art is missing.
