@@ -76,16 +76,19 @@ static class Play {
     }
 
     // The next spin lands these rows (top to bottom, reels 1 to 3); held reels draw nothing.
+    // The symbol at a row (top to bottom) and reel of "A B C / D E F / G H I".
+    public static ItemDefinition.ItemType At(string rows, int row, int reel) {
+        return Enum.Parse<ItemDefinition.ItemType>(rows.Split('/')[row].Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[reel]);
+    }
+
     public static Scripted Land(string rows) {
-        string[] r = rows.Split('/');
         var random = GameController.random as Scripted ?? new Scripted();
         for (int reel = 0; reel < 3; reel++) {
             if (GameController.holdStates[reel]) {
                 continue;
             }
             for (int row = 0; row < 3; row++) {
-                string name = r[row].Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[reel];
-                int type = (int)Enum.Parse<ItemDefinition.ItemType>(name);
+                int type = (int)At(rows, row, reel);
                 // Every symbol weighs the same, so each takes an eleventh of the draw.
                 random.doubles.Enqueue((type + 0.5) / 11.0);
             }

@@ -11,11 +11,9 @@ public class RuleTests {
         Session s = Play.New(d => d.lines = 1);
         GameController game = s.scene.game;
         Func<string, int> pay = rows => {
-            string[] r = rows.Split('/');
             for (int row = 0; row < 3; row++) {
-                string[] names = r[row].Trim().Split(' ');
                 for (int reel = 0; reel < 3; reel++) {
-                    s.scene.bars.cells[reel * 3 + row].type = Enum.Parse<ItemDefinition.ItemType>(names[reel]);
+                    s.scene.bars.cells[reel * 3 + row].type = Play.At(rows, row, reel);
                 }
             }
             game.CURRENT_WIN_MULTIPLIER = 0;
