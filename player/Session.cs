@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class Session {
     public const float StepSeconds = 5f;
@@ -211,6 +212,12 @@ public class Session {
         string values = "state " + GameController.currentState + " | coins " + t.coinsText.text + " | bet " + t.betText.text
             + " | lines " + t.linesText.text + " | total " + t.totalBetText.text + " | win " + t.winText.text
             + " | free spins " + t.freeSpinsText.text;
+        if (scene.game.canHold) values += " | hold offered";
+        var held = new List<int>();
+        for (int reel = 0; reel < 3; reel++) {
+            if (GameController.holdStates[reel]) held.Add(reel + 1);
+        }
+        if (held.Count > 0) values += " | held " + string.Join(" ", held);
         // Rows top to bottom, each read across reels 1 to 3.
         var rows = new List<string>();
         for (int row = 0; row < 3; row++) {
@@ -223,9 +230,13 @@ public class Session {
         List<string> open = OpenScreens();
         if (scene.card.cardVisible) open.Add("card");
         string screens = "open: " + (open.Count == 0 ? "none" : string.Join(" ", open));
+        if (open.Contains("options")) {
+            screens += " | options: " + scene.menu.musicButton.GetComponentInChildren<Text>().text
+                + " | " + scene.menu.soundsButton.GetComponentInChildren<Text>().text;
+        }
         if (GameController.TUTORIAL_ON && scene.game.tutorialDialog.activeSelf) {
             screens += " | tutorial: " + scene.game.tutorialDialogText.text;
         }
-        return values + "\nreels " + string.Join(" / ", rows) + "\n" + screens;
+        return values + "\nreels " + string.Join(" / ", rows) + "\n" + screens + "\nfps " + scene.fpsText.text;
     }
 }
