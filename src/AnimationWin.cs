@@ -42,7 +42,7 @@ public class AnimationWin : MonoBehaviour
         this.transform.localScale = new Vector3(0, 0, 0);
         // Guns start 225 units past the canvas edges, off-screen, and slide in later.
         leftGun.localPosition = new Vector3(-GameController.canvasSize.x / 2 - 225, -23, 0);
-        rightGun.localPosition = new Vector3(GameController.canvasSize.y / 2 + 225, -23, 0);
+        rightGun.localPosition = new Vector3(GameController.canvasSize.x / 2 + 225, -23, 0);
 
         bgTransform = winBackgroundImg.transform;
     }
@@ -148,7 +148,7 @@ public class AnimationWin : MonoBehaviour
         yield return new WaitForSeconds(0.85f);
 
         leftGun.DOLocalMoveX(-GameController.canvasSize.x / 2 - 225, 0.5f);
-        rightGun.DOLocalMoveX(GameController.canvasSize.y / 2 + 225, 0.5f);
+        rightGun.DOLocalMoveX(GameController.canvasSize.x / 2 + 225, 0.5f);
 
         yield return new WaitForSeconds(0.2f);
 
@@ -157,7 +157,7 @@ public class AnimationWin : MonoBehaviour
         {
             // Guns are reset off-screen so the next call starts from the same layout.
             leftGun.localPosition = new Vector3(-GameController.canvasSize.x / 2 - 225, -23, 0);
-            rightGun.localPosition = new Vector3(GameController.canvasSize.y / 2 + 225, -23, 0);
+            rightGun.localPosition = new Vector3(GameController.canvasSize.x / 2 + 225, -23, 0);
 
             this.gameObject.SetActive(false);
 

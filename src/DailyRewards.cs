@@ -11,12 +11,12 @@ public class DailyRewards {
     }
 
     /// <summary>
-    /// Milliseconds since 0001-01-01 UTC when offline, taken from DateTime ticks; online the
-    /// network value is returned as is.
+    /// Milliseconds since 0001-01-01 UTC from DateTime ticks when offline or before the time
+    /// server has answered (network time 0); otherwise the network value as is.
     /// </summary>
     public static long CurrentTimeMillis {
         get {
-            if (!Dallefen.NetworkTools.i.INTERNET) {
+            if (!Dallefen.NetworkTools.i.INTERNET || Dallefen.NetworkTools.i.networkTime == 0) {
                 Debug.Log("LOCAL TIME");
                 return DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
             } else {

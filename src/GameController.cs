@@ -816,9 +816,8 @@ public class GameController : MonoBehaviour {
             // added.
             PlayerController.Data.currentWin = (int)tempCoins * 2;
         } else if (PlayerController.Data.numberOfFreeSpins > 0) {
-            // During free spins the win is added on top of the animated value, not the snapshot,
-            // so free-spin wins come out larger than the exact sum.
-            PlayerController.Data.currentWin += getCurrentWin();
+            // During free spins the win is added to the snapshot too, as the loop only animated it.
+            PlayerController.Data.currentWin = (int)tempCoins + getCurrentWin();
         } else {
             PlayerController.Data.currentWin = (int)tempCoins + getCurrentWin();
         }

@@ -111,8 +111,10 @@ public class MenuController : MonoBehaviour
         if (yes)
         {
             PlayerController.Player.resetPlayerData(false);
-            // Both panels slide away together so the game shows again right after the reset.
+            // The game shows again right after the reset. hideReset's return of the options panel
+            // is completed at once, so its delayed tween can't pull the panel back from hideOptions.
             hideReset();
+            optionsMenu.GetComponent<RectTransform>().DOKill(true);
             hideOptions();
             GetComponent<AnimationSubscreen>().HidePaylines(false);
 

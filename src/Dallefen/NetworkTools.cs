@@ -188,6 +188,7 @@ namespace Dallefen
 			// If parsing fails, networkTime is set to 0, which GetDateTimeFromMillis maps to the
 			// device clock.
 			long.TryParse (www.text, out networkTime);
+			www.Dispose ();
 
 			networkTimeParsed = GetDateTimeFromMillis (networkTime).ToLongTimeString ();
 			

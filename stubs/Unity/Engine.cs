@@ -77,7 +77,7 @@ namespace UnityEngine {
     }
 
     // Fetches at once (blocking, short timeout); a yield on it resumes the next frame.
-    public sealed class WWW {
+    public sealed class WWW : IDisposable {
         public WWW(string url) {
             try {
                 // No proxy: only the time server on this machine is meant to be reached.
@@ -89,6 +89,7 @@ namespace UnityEngine {
             }
         }
         public string text { get; }
+        public void Dispose() { } // the client is released once the body is read
     }
 
     // A blank placeholder: the game's art is missing.
