@@ -24,7 +24,7 @@ public class BlurCameraResizer : MonoBehaviour
 
     private float currentScreenRatio;
 
-    private float ratio1vsratio2 = 1;
+    private float screenToDesignRatio = 1;
 
     private float newViewPort_Y = 0.360f;
     private float newViewPort_H = 0.530f;
@@ -61,11 +61,11 @@ public class BlurCameraResizer : MonoBehaviour
         currentScreenRatio = (float)Screen.width / (float)Screen.height;
 
         // Get scaling coeficient
-        ratio1vsratio2 = currentScreenRatio / VIEWPORT_SCREEN_RATIO;
-        Log.l("P1/P2: "+ ratio1vsratio2);
+        screenToDesignRatio = currentScreenRatio / VIEWPORT_SCREEN_RATIO;
+        Log.l("P1/P2: "+ screenToDesignRatio);
 
         // Get canvas (game content) scaled width
-        adjustedGameContentWidth = Screen.width / ratio1vsratio2;
+        adjustedGameContentWidth = Screen.width / screenToDesignRatio;
         Log.l("Real W: " + Screen.width + " Adjusted W: " + adjustedGameContentWidth);
 
         // Adjust target object (blur object) width according to canvas (game content) width change
@@ -87,7 +87,7 @@ public class BlurCameraResizer : MonoBehaviour
 
 
         // E.g. 0.76 / 0.8 = 0.95 of the screen width on a 1080x2400 screen.
-        newViewPort_W = VIEWPORT_W / ratio1vsratio2;
+        newViewPort_W = VIEWPORT_W / screenToDesignRatio;
 
 
         cam.rect = new Rect(newViewPort_X, newViewPort_Y, newViewPort_W, newViewPort_H);

@@ -93,13 +93,13 @@ public class Card : MonoBehaviour
 
         flipSound.Play();
 
-        var mySequence = DOTween.Sequence();
+        var flipSequence = DOTween.Sequence();
         // Flip: X shrinks to 0 by 0.15 s, opens to 1.25 by 0.3 s, closes again by 0.45 s, then the
         // face is swapped in.
-        mySequence.Insert(0, transform.DOScaleX(0, 0.15f).SetLoops(1).SetEase(Ease.Linear));
-        mySequence.Join(transform.DOScaleY(1.25f, 0.2f).SetLoops(1));
-        mySequence.Insert(0.15f, transform.DOScaleX(1.25f, 0.15f).SetLoops(1).SetEase(Ease.Linear));
-        mySequence.Insert(0.3f, transform.DOScaleX(0, 0.15f).SetLoops(1).SetEase(Ease.Linear).OnComplete(OnAnimationShowComplete));
+        flipSequence.Insert(0, transform.DOScaleX(0, 0.15f).SetLoops(1).SetEase(Ease.Linear));
+        flipSequence.Join(transform.DOScaleY(1.25f, 0.2f).SetLoops(1));
+        flipSequence.Insert(0.15f, transform.DOScaleX(1.25f, 0.15f).SetLoops(1).SetEase(Ease.Linear));
+        flipSequence.Insert(0.3f, transform.DOScaleX(0, 0.15f).SetLoops(1).SetEase(Ease.Linear).OnComplete(OnAnimationShowComplete));
     }
 
     public void OnAnimationShowComplete()

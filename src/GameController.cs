@@ -220,7 +220,7 @@ public class GameController : MonoBehaviour {
         TextController.Texts.reloadCoinsValues();
     }
 
-    private IEnumerator delayedTestClick() {
+    private IEnumerator delayedTutorialClick() {
         // tutorialLock stops several delayed clicks from being queued at once.
         if (tutorialLock) {
             yield break;
@@ -572,7 +572,7 @@ public class GameController : MonoBehaviour {
                 break;
 
             case GameState.SPINNING:
-                Game.turnOfButtonsWhilePlaying();
+                Game.turnOffButtonsWhilePlaying();
                 break;
 
             case GameState.SPINNING_FINISHED:
@@ -582,7 +582,7 @@ public class GameController : MonoBehaviour {
 
                 break;
             case GameState.SPINNING_FINISHED_TAKEWIN:
-                Game.turnOfButtonsWhilePlaying();
+                Game.turnOffButtonsWhilePlaying();
                
                 // During free spins a win is not held for the card game, and the next spin starts
                 // at once.
@@ -844,7 +844,7 @@ public class GameController : MonoBehaviour {
                 // In the tutorial, the win after the first spin and the win after the card guess
                 // both move the guide on.
                 if (tutorialState == 8 || tutorialState == 10) {
-                    StartCoroutine(delayedTestClick());
+                    StartCoroutine(delayedTutorialClick());
                 }
             }
 
@@ -1058,7 +1058,7 @@ public class GameController : MonoBehaviour {
         minusButtonAnim.startAnimation();
     }
 
-    void turnOfButtonsWhilePlaying() {
+    void turnOffButtonsWhilePlaying() {
         spinButtonAnim.stopAnimation();
         lineButtonAnim.stopAnimation();
         plusButtonAnim.stopAnimation();
@@ -1365,7 +1365,7 @@ public class GameController : MonoBehaviour {
         }
 
         if (TUTORIAL_ON && tutorialState == 3 && PlayerController.Data.lines == 9) {
-            StartCoroutine(delayedTestClick());
+            StartCoroutine(delayedTutorialClick());
         }
     }
 
@@ -1420,7 +1420,7 @@ public class GameController : MonoBehaviour {
         plusMinusPressed = false;
 
         if (TUTORIAL_ON && tutorialState == 5 && PlayerController.Data.currentBet == 5) {
-             StartCoroutine(delayedTestClick());
+             StartCoroutine(delayedTutorialClick());
         }
         StopCoroutine("quickBetChange");
         betText.setOffState();

@@ -12,7 +12,7 @@ public class IntroAnimation : MonoBehaviour
 	public float xDiffFromZero = 780f;
 	
 	//components
-	private RectTransform r;
+	private RectTransform rectTransform;
 	private UnityEngine.UI.Image bg;
 	public RectTransform logo;
 	public RectTransform leftGun;
@@ -23,12 +23,12 @@ public class IntroAnimation : MonoBehaviour
 	
 	void Start () 
 	{
-		r = GetComponent<RectTransform>();
+		rectTransform = GetComponent<RectTransform>();
 		bg = GetComponent<UnityEngine.UI.Image>();
 		
 		// Parks the logo 235 above the top edge so it starts off screen; with a 1920 tall rect
 		// that is y = 960 + 235 = 1195.
-		logo.localPosition = new Vector3(0f, ((r.rect.size.y / 2f) + 235f), 0f);
+		logo.localPosition = new Vector3(0f, ((rectTransform.rect.size.y / 2f) + 235f), 0f);
 		leftGun.localPosition = new Vector3(-xDiffFromZero, yGunsPosition, 0f);
 		rightGun.localPosition = new Vector3(xDiffFromZero, yGunsPosition, 0f);
 
@@ -47,14 +47,14 @@ public class IntroAnimation : MonoBehaviour
 	{
 		// Positions are recomputed below because only after this frame does the rect have its full
 		// screen height.
-		yield return new WaitForEndOfFrame();	//at the time of Play, r.rect.size.y is canvas height, but if we start with this at Awake or Start, it's not yet resized to full screen size vertically
+		yield return new WaitForEndOfFrame();	//at the time of Play, rectTransform.rect.size.y is canvas height, but if we start with this at Awake or Start, it's not yet resized to full screen size vertically
 		
-		logo.localPosition = new Vector3(0f, ((r.rect.size.y / 2f) + 235f), 0f);
+		logo.localPosition = new Vector3(0f, ((rectTransform.rect.size.y / 2f) + 235f), 0f);
 		leftGun.localPosition = new Vector3(-xDiffFromZero, yGunsPosition, 0f);
 		rightGun.localPosition = new Vector3(xDiffFromZero, yGunsPosition, 0f);
 		// Other layout reads this static size, so it must be set before the intro pieces become
 		// visible.
-		GameController.canvasSize = r.rect.size;		//adapt layout
+		GameController.canvasSize = rectTransform.rect.size;		//adapt layout
 		logo.gameObject.SetActive(true);
 		leftGun.gameObject.SetActive(true);
 		rightGun.gameObject.SetActive(true);
@@ -82,7 +82,7 @@ public class IntroAnimation : MonoBehaviour
 		
 		
 		//logo gore van
-		logo.DOLocalMoveY(((r.rect.size.y / 2f) + 235f), 0.4f);
+		logo.DOLocalMoveY(((rectTransform.rect.size.y / 2f) + 235f), 0.4f);
 		yield return new WaitForSeconds(0.15f);
 		
 		
@@ -92,8 +92,8 @@ public class IntroAnimation : MonoBehaviour
 		
 		
 		//gi krenuvaat dole nadvor od ekranot...
-		leftGun.DOLocalMoveY(-r.rect.size.y / 2f - 235f, 0.55f);
-		rightGun.DOLocalMoveY(-r.rect.size.y / 2f - 235f, 0.55f);
+		leftGun.DOLocalMoveY(-rectTransform.rect.size.y / 2f - 235f, 0.55f);
+		rightGun.DOLocalMoveY(-rectTransform.rect.size.y / 2f - 235f, 0.55f);
 		yield return new WaitForSeconds(0.35f);
 		
 		
