@@ -58,7 +58,7 @@ public class BlurCameraResizer : MonoBehaviour
 
         targetObjectRect = resizeToThisObject.GetComponent<RectTransform>();
 
-        currentScreenRatio = (float)Screen.width / (float)Screen.height;
+        currentScreenRatio = (float)Screen.width / Screen.height;
 
         // Get scaling coeficient
         screenToDesignRatio = currentScreenRatio / VIEWPORT_SCREEN_RATIO;

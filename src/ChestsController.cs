@@ -193,7 +193,7 @@ public class ChestsController : MonoBehaviour {
                 rewardImg[chestID].rectTransform.DOScale(1, 0.2f).SetDelay(0.1f).SetEase(Ease.OutQuad);
             } else {
                 OpenSingleChest(chestID);
-                rewardImg[chestID].rectTransform.DOScale(1, 0.2f).SetDelay(0.1f).SetEase(Ease.OutQuad); ;
+                rewardImg[chestID].rectTransform.DOScale(1, 0.2f).SetDelay(0.1f).SetEase(Ease.OutQuad);
             }
 
             switch (randWinType) {

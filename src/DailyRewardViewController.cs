@@ -170,7 +170,7 @@ public class DailyRewardViewController : MonoBehaviour {
             yield return new WaitForSeconds(0.1f);
         } else {
             OpenSingleChest(chestID);
-            rewardImg[chestID].rectTransform.DOScale(1, 0.25f).SetDelay(0.1f).SetEase(Ease.OutQuad); ;
+            rewardImg[chestID].rectTransform.DOScale(1, 0.25f).SetDelay(0.1f).SetEase(Ease.OutQuad);
         }
 
         if (REWARDS[chestID] == 4) {// monetary reward

@@ -72,7 +72,7 @@ public class GameController : MonoBehaviour {
 
     //tutorial
     public GameObject tutorialOverlay;
-    public UnityEngine.UI.Text tutorialDialogText;
+    public Text tutorialDialogText;
     public GameObject bubonPanel;
     public GameObject bubonRam;
 
@@ -116,7 +116,7 @@ public class GameController : MonoBehaviour {
 
     public DailyRewardViewController dailyRewardsViewController;
 
-    public UnityEngine.UI.Text debugText;
+    public Text debugText;
 
     public static int tutorialState = 0;
 
@@ -150,12 +150,12 @@ public class GameController : MonoBehaviour {
     private void Awake() {
         Game = this;
         random = new System.Random();
-        DG.Tweening.DOTween.Init(true);
+        DOTween.Init(true);
         chestsController = chestWindow.GetComponent<ChestsController>();
         cardScript = card.GetComponent<Card>();
     
         animationCoins = GetComponent<AnimationCoins>();
-        spinButtonAnim = spinButton.GetComponent<AnimationScriptButton>(); ;
+        spinButtonAnim = spinButton.GetComponent<AnimationScriptButton>();
         lineButtonAnim = lineButton.GetComponent<AnimationScriptButton>();
         plusButtonAnim = plusButton.GetComponent<AnimationScriptButton>();
         minusButtonAnim = minusButton.GetComponent<AnimationScriptButton>();
@@ -493,7 +493,7 @@ public class GameController : MonoBehaviour {
     public static void changeGameState(GameState newState) {
         // Holds the state that was current before this call. It is read by the IDLE branch and by
         // onHideSubmenu to return from a subscreen.
-        previousState = currentState == GameState.IDLE ? GameState.IDLE : currentState;
+        previousState = currentState;
         currentState = newState;
         Log.l("NewGamestate: " + currentState + " && PreviousState: " + previousState);
 
@@ -785,9 +785,9 @@ public class GameController : MonoBehaviour {
             // Step per frame for the count-up: win / targetFrameRate, clamped to at least 1 below.
             // Example: win 300 at 30 fps gives 10 per frame over 30 frames; win 12 gives delta
             // 0.4, clamped to 1, and 12 frames.
-            delta = (float)PlayerController.Data.currentWin / (float)Application.targetFrameRate;
+            delta = (float)PlayerController.Data.currentWin / Application.targetFrameRate;
         } else {
-            delta = (float)getCurrentWin() / (float)Application.targetFrameRate;
+            delta = (float)getCurrentWin() / Application.targetFrameRate;
         }
 
         if (delta < 1) {
@@ -875,7 +875,7 @@ public class GameController : MonoBehaviour {
         float delta = 0;
         tempCoins = PlayerController.Data.currentWin;
 
-        delta = (float)amount / (float)Application.targetFrameRate;
+        delta = (float)amount / Application.targetFrameRate;
 
         if (delta < 1) {
             delta = 1;
@@ -893,7 +893,7 @@ public class GameController : MonoBehaviour {
 
         // Sets the exact sum after the animation, so rounding in (int)delta cannot change what is
         // credited.
-        PlayerController.Data.currentWin = amount + (int)tempCoins;
+        PlayerController.Data.currentWin = amount + tempCoins;
 
         TextController.Texts.reloadCoinsValues();
         winText.setOffState();
@@ -967,7 +967,7 @@ public class GameController : MonoBehaviour {
 
         // Same count-up scheme as addWinCoins, run in reverse. The amount moved per frame is
         // currentWin / targetFrameRate, never less than 1.
-        deltaC = (float)PlayerController.Data.currentWin / (float)Application.targetFrameRate;
+        deltaC = (float)PlayerController.Data.currentWin / Application.targetFrameRate;
 
         if (deltaC < 1) {
             deltaC = 1;
@@ -1182,7 +1182,7 @@ public class GameController : MonoBehaviour {
 
         // A free spin costs nothing, so it is allowed even when the total bet is more than the
         // balance.
-        if ((PlayerController.Data.totalBet <= PlayerController.Data.coins || PlayerController.Data.numberOfFreeSpins > 0)) {
+        if (PlayerController.Data.totalBet <= PlayerController.Data.coins || PlayerController.Data.numberOfFreeSpins > 0) {
 
             holdAnimControl = false;
             CURRENT_WIN_MULTIPLIER = 0;

@@ -64,7 +64,7 @@ public class MenuController : MonoBehaviour
     {
         background.SetActive(true);
         // A zero-length tween snaps the background to centre immediately.
-        background.transform.DOLocalMove(new Vector3(0, 0, 0), 0f).SetEase(DG.Tweening.Ease.Linear);
+        background.transform.DOLocalMove(new Vector3(0, 0, 0), 0f).SetEase(Ease.Linear);
     }
 	
 	void OnDisable()
@@ -75,7 +75,7 @@ public class MenuController : MonoBehaviour
 		{
 			// Moves the background up by 1920 out of view and deactivates it once that tween
 			// completes.
-			background.transform.DOLocalMove(new Vector3(0, 1920, 0), 0f).SetEase(DG.Tweening.Ease.Linear).OnComplete(() =>
+			background.transform.DOLocalMove(new Vector3(0, 1920, 0), 0f).SetEase(Ease.Linear).OnComplete(() =>
 			{
 				background.SetActive(false);
 			});
