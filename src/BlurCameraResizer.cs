@@ -20,7 +20,7 @@ public class BlurCameraResizer : MonoBehaviour
     /// <summary>
     /// The design aspect ratio (9:16 = 0.5625), against which the real screen is compared.
     /// </summary>
-    private const float VIEWPORT_SCREEN_RATIO = 1080f / 1920f;
+    private const float VIEWPORT_SCREEN_RATIO = ORIGIN_W / ORIGIN_H;
 
     private float currentScreenRatio;
 

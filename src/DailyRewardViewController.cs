@@ -57,7 +57,7 @@ public class DailyRewardViewController : MonoBehaviour {
     }
 
     Color dimColor = new Color(150f / 255f, 150f / 255f, 150f / 255f);
-    Color normalColor = new Color(255f / 255f, 255f / 255f, 255f / 255f);
+    Color normalColor = Color.white;
 
     void refreshGraphics() {
     }
