@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The rules the jobs rest on, related cases together.
+// The rules the features rest on, related cases together.
 public class RuleTests {
     [Fact]
     public void PayLines_WildsBarsAndBreaksOnTheActiveLinesOnly() {

@@ -8,8 +8,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job, each through the player's scene and words.
-public class JobTests {
+// One test a feature, each through the player's scene and words.
+public class FeatureTests {
     const string Cherries = "CHERRY CHERRY CHERRY / CHERRY CHERRY CHERRY / CHERRY CHERRY CHERRY";
 
     static string Reels(string status) {
